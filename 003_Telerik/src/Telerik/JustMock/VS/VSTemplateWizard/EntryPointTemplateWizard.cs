@@ -5,7 +5,7 @@ using Microsoft.VisualStudio.TemplateWizard;
 
 namespace Telerik.JustMock.VS.VSTemplateWizard
 {
-    public class EntryPointTemplateWizard
+    public class EntryPointTemplateWizard : IWizard
     {
         public void RunStarted(object automationObject, Dictionary<string, string> replacementsDictionary, WizardRunKind runKind, object[] customParams)
         {

@@ -1,0 +1,71 @@
+// The IDE's part, and no more: builds the stand-in IDE objects from the arguments and calls the
+// parts as the IDE would.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using VisualStudio.StandIn;
+
+namespace VsHost
+{
+    public static class Program
+    {
+        public static int Main(string[] args)
+        {
+            switch (args.FirstOrDefault())
+            {
+                case "wizard" when args.Length >= 2:
+                    return RunWizard(args[1], args.Skip(2));
+                default:
+                    Console.WriteLine("usage: VsHost wizard <version> [$name$=value ...]");
+                    return 2;
+            }
+        }
+
+        /// <summary>
+        /// Runs a template wizard for an IDE of the given version with the replacements that a
+        /// template passes, and prints what it asked of the solution.
+        /// </summary>
+        private static int RunWizard(string version, IEnumerable<string> replacementArgs)
+        {
+            var replacements = new Dictionary<string, string>
+            {
+                { "$VS2010Template$", "JustMockTest2010.vstemplate" },
+                { "$VS2012Template$", "JustMockTest2012.vstemplate" },
+                { "$VS2013Template$", "JustMockTest2013.vstemplate" },
+                { "$VS2015Template$", "JustMockTest2015.vstemplate" },
+                { "$Language$", "CSharp" },
+                { "$safeprojectname$", "JustMockTestProject" },
+                { "$destinationdirectory$", "JustMockTestProject" },
+            };
+            foreach (var pair in replacementArgs.Select(a => a.Split(new[] { '=' }, 2)))
+                replacements[pair[0]] = pair[1];
+
+            var wizard = new Telerik.JustMock.VS.VSTemplateWizard.EntryPointTemplateWizard();
+            var solution = StandIn.Create<EnvDTE.Solution>(new Dictionary<string, object>
+            {
+                { "GetProjectTemplate", (Func<object[], object>)(a => $"{a[1]}/{a[0]}") },
+                { "AddFromTemplate", (Func<object[], object>)(a =>
+                    {
+                        Console.WriteLine($"AddFromTemplate: template {a[0]}, destination {a[1]}, project {a[2]}");
+                        return null;
+                    })
+                },
+            }, wizard.GetType().Assembly.GetType("EnvDTE80.Solution2"));
+            var dte = StandIn.Create<EnvDTE.DTE>(new Dictionary<string, object> { { "Version", version }, { "Solution", solution } });
+
+            Console.WriteLine($"{wizard.GetType().FullName}: RunStarted for version {version}");
+            try
+            {
+                wizard.RunStarted(dte, replacements, Microsoft.VisualStudio.TemplateWizard.WizardRunKind.AsMultiProject, new object[0]);
+            }
+            catch (Microsoft.VisualStudio.TemplateWizard.WizardCancelledException)
+            {
+                Console.WriteLine("the wizard cancelled the run");
+                return 1;
+            }
+            wizard.RunFinished();
+            Console.WriteLine("RunFinished");
+            return 0;
+        }
+    }
+}
