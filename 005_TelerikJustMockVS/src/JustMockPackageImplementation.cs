@@ -29,6 +29,7 @@ using Environment = System.Environment;
 using MessageBox = System.Windows.MessageBox;
 using Process = System.Diagnostics.Process;
 using Task = System.Threading.Tasks.Task;
+using Thread = System.Threading.Thread;
 using ThreadState = System.Threading.ThreadState;
 
 namespace Telerik.JustMock.VS
@@ -94,6 +95,23 @@ namespace Telerik.JustMock.VS
             this.TargetFrameworkMoniker = DefaultTargetFrameworkMoniker;
 
             AnalyticsTracker.Instance.CreateDefaultTracker(AnalyticsConfiguration.EnableAnalytics, AnalyticsAccountType.Trial);
+        }
+
+        /// <summary>
+        /// Creates the commands and starts listening to the shell, the solution and the IDE's
+        /// shutdown.
+        /// </summary>
+        public void Initialize(IVsShell shellService, System.ComponentModel.Design.IMenuCommandService menuCommandService)
+        {
+            uint shellCookie;
+            shellService.AdviseShellPropertyChanges(this, out shellCookie);
+
+            this.dteEvents = this.applicationObject.Events.DTEEvents;
+            this.dteEvents.OnBeginShutdown += DTEEvents_OnBeginShutdown;
+
+            InitializeSolutionEventHandling(this.applicationObject);
+
+            this.commandsService.CreateCommands(menuCommandService as OleMenuCommandService);
         }
 
         /// <summary>

@@ -15,10 +15,51 @@ namespace VsHost
             {
                 case "wizard" when args.Length >= 2:
                     return RunWizard(args[1], args.Skip(2));
+                case "command" when args.Length >= 2:
+                    return RunCommand(args[1], args.Length > 2 ? args[2] : "16.0");
                 default:
                     Console.WriteLine("usage: VsHost wizard <version> [$name$=value ...]");
+                    Console.WriteLine("       VsHost command <name or id> [version]");
                     return 2;
             }
+        }
+
+        /// <summary>
+        /// Starts the package implementation for an IDE of the given version, prints each
+        /// command's state and runs the named command if it is enabled.
+        /// </summary>
+        private static int RunCommand(string nameOrId, string version)
+        {
+            var ide = new Ide(version);
+            ide.Start();
+            Console.WriteLine($"started {ide.Implementation.GetType().Assembly.GetName().Name}; JUSTMOCK_INSTANCE={Environment.GetEnvironmentVariable("JUSTMOCK_INSTANCE")}");
+
+            int id = 0;
+            if (ide.InitializeStoppedAtWpf)
+                Console.WriteLine("Initialize stopped at WPF (no WPF under Mono); commands made one by one");
+            foreach (var command in Ide.CommandIds)
+            {
+                var menuCommand = ide.Command(command.Value);
+                Console.WriteLine($"  {command.Key} (0x{command.Value:X4}): {(menuCommand == null ? "needs WPF" : menuCommand.Enabled ? "enabled" : "disabled")}");
+                if (command.Key == nameOrId || $"0x{command.Value:X4}".Equals(nameOrId, StringComparison.OrdinalIgnoreCase) || command.Value.ToString() == nameOrId)
+                    id = command.Value;
+            }
+
+            if (id == 0)
+            {
+                Console.WriteLine($"no command {nameOrId}");
+                return 2;
+            }
+            var run = ide.Command(id);
+            if (run == null || !run.Enabled)
+            {
+                Console.WriteLine($"{nameOrId} is disabled");
+                return 1;
+            }
+            Console.WriteLine($"running {nameOrId}");
+            run.Invoke();
+            Console.WriteLine($"analytics tracker: {(Telerik.JustMock.Analytics.AnalyticsTracker.Current.IsEnabled ? "on" : "off")}");
+            return 0;
         }
 
         /// <summary>

@@ -17,11 +17,17 @@ namespace VisualStudio.StandIn
         /// Makes an object of type T (and of the other interfaces given). An answer is the value a
         /// member returns, or a Func&lt;object[], object&gt; that is called with the arguments. A
         /// property getter is named by the property's name, a setter by "set_" and the name; a
-        /// setter missing from the table stores the value for the getter.
+        /// setter missing from the table stores the value for the getter, and an event's "add_"
+        /// missing from it stores the handler under "add_" and the event's name.
         /// </summary>
         public static T Create<T>(IDictionary<string, object> members, params Type[] alsoImplements) where T : class
         {
-            return (T)Generator.CreateInterfaceProxyWithoutTarget(typeof(T), alsoImplements, new TableInterceptor(members));
+            return (T)Create(typeof(T), members, alsoImplements);
+        }
+
+        public static object Create(Type type, IDictionary<string, object> members, params Type[] alsoImplements)
+        {
+            return Generator.CreateInterfaceProxyWithoutTarget(type, alsoImplements, new TableInterceptor(members));
         }
 
         private sealed class TableInterceptor : IInterceptor
@@ -42,9 +48,12 @@ namespace VisualStudio.StandIn
                 object answer;
                 if (!this.members.TryGetValue(name, out answer) && !this.members.TryGetValue(invocation.Method.Name, out answer))
                 {
-                    if (!invocation.Method.Name.StartsWith("set_"))
-                        throw new NotImplementedException(invocation.Method.DeclaringType.Name + "." + invocation.Method.Name);
-                    this.members[invocation.Method.Name.Substring(4)] = invocation.Arguments.Last();
+                    if (name.StartsWith("add_"))
+                        this.members[name] = invocation.Arguments[0];
+                    else if (name.StartsWith("set_"))
+                        this.members[name.Substring(4)] = invocation.Arguments.Last();
+                    else
+                        throw new NotImplementedException(invocation.Method.DeclaringType.Name + "." + name);
                     return;
                 }
 

@@ -160,7 +160,7 @@ namespace Telerik.JustMock.VS.Dialogs
 
             // The IDE main window becomes the owner through its HWND, so CenterOwner in the view
             // works. Show is modeless.
-            new WindowInteropHelper(window).Owner = new IntPtr(this.application.MainWindow.HWnd);
+            new WindowInteropHelper(window).Owner = (IntPtr)this.application.MainWindow.HWnd;
 
             this.window.Show();
         }
