@@ -77,7 +77,7 @@ namespace Telerik.JustMock.Configuration
 
         #region INotifyPropertyChanged Members
 
-        protected void RaisePropertyChanged([System.Runtime.CompilerService.CallerMemberName] string propertyName = "")
+        protected void RaisePropertyChanged([System.Runtime.CompilerServices.CallerMemberName] string propertyName = "")
         {
             // Copied to a local so an unsubscribe after the null check cannot leave a null
             // handler.
