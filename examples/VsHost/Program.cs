@@ -15,11 +15,16 @@ namespace VsHost
             {
                 case "wizard" when args.Length >= 2:
                     return RunWizard(args[1], args.Skip(2));
+                case "codefix" when args.Length >= 2:
+                    foreach (var fix in CodeFixes.Run(System.IO.File.ReadAllText(args[1])))
+                        Console.WriteLine($"{fix[0]} at '{fix[1]}': {fix[2]}\n{fix[3]}\n");
+                    return 0;
                 case "command" when args.Length >= 2:
                     return RunCommand(args[1], args.Length > 2 ? args[2] : "16.0");
                 default:
                     Console.WriteLine("usage: VsHost wizard <version> [$name$=value ...]");
                     Console.WriteLine("       VsHost command <name or id> [version]");
+                    Console.WriteLine("       VsHost codefix <file.cs>");
                     return 2;
             }
         }
