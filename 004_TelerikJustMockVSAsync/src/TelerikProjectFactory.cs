@@ -1,6 +1,5 @@
 using System;
 using System.Runtime.InteropServices;
-using Telerik.JustMock.AddIn.Instrumentation.Utils;
 
 namespace Telerik.JustMock.VS.Async
 {

@@ -94,6 +94,20 @@ namespace Telerik.JustMock.AddIn.VSIntegration
             }
         }
 
+        /// <summary>
+        /// This instance's debug window services, "name:port;name:port".
+        /// </summary>
+        public static string DebugWindowServices
+        {
+            set
+            {
+                using (var key = Registry.CurrentUser.CreateSubKey(CurrentInstanceKey))
+                {
+                    key.SetValue(DebugWindowServicesValueName, value);
+                }
+            }
+        }
+
         private static bool IsProcessRunning(int pid)
         {
             try

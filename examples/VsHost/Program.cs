@@ -1,3 +1,5 @@
+extern alias async;
+
 // The IDE's part, and no more: builds the stand-in IDE objects from the arguments and calls the
 // parts as the IDE would.
 using System;
@@ -79,6 +81,10 @@ namespace VsHost
                 { "$VS2012Template$", "JustMockTest2012.vstemplate" },
                 { "$VS2013Template$", "JustMockTest2013.vstemplate" },
                 { "$VS2015Template$", "JustMockTest2015.vstemplate" },
+                { "$VS2017Template$", "JustMockTest2017.vstemplate" },
+                { "$VS2019Template$", "JustMockTest2019.vstemplate" },
+                { "$VSNetCoreTemplate$", "JustMockTestNetCore.vstemplate" },
+                { "$targetframeworkversion$", "4.8" },
                 { "$Language$", "CSharp" },
                 { "$safeprojectname$", "JustMockTestProject" },
                 { "$destinationdirectory$", "JustMockTestProject" },
@@ -87,6 +93,23 @@ namespace VsHost
                 replacements[pair[0]] = pair[1];
 
             var wizard = new Telerik.JustMock.VS.VSTemplateWizard.EntryPointTemplateWizard();
+            var cancelled = RunWizard(version, replacements, wizard.GetType().Assembly.GetType("EnvDTE80.Solution2"),
+                (dte, runKind) => wizard.RunStarted(dte, replacements, Microsoft.VisualStudio.TemplateWizard.WizardRunKind.AsMultiProject, new object[0]),
+                wizard.RunFinished, wizard.GetType().FullName);
+            // The async package's wizard (004), for the IDE versions it supports.
+            var asyncWizard = new async::Telerik.JustMock.VS.Async.VSTemplateWizard.EntryPointTemplateWizard();
+            cancelled &= RunWizard(version, replacements, typeof(EnvDTE80.Solution2),
+                (dte, runKind) => asyncWizard.RunStarted(dte, replacements, async::Microsoft.VisualStudio.TemplateWizard.WizardRunKind.AsMultiProject, new object[0]),
+                asyncWizard.RunFinished, asyncWizard.GetType().FullName);
+            return cancelled ? 1 : 0;
+        }
+
+        /// <summary>
+        /// RunStarted with a stand-in DTE of the version, then RunFinished; prints what the wizard
+        /// asked of the solution. Returns whether the wizard cancelled.
+        /// </summary>
+        private static bool RunWizard(string version, Dictionary<string, string> replacements, Type solution2, Action<EnvDTE.DTE, int> runStarted, Action runFinished, string name)
+        {
             var solution = StandIn.Create<EnvDTE.Solution>(new Dictionary<string, object>
             {
                 { "GetProjectTemplate", (Func<object[], object>)(a => $"{a[1]}/{a[0]}") },
@@ -96,22 +119,22 @@ namespace VsHost
                         return null;
                     })
                 },
-            }, wizard.GetType().Assembly.GetType("EnvDTE80.Solution2"));
+            }, solution2);
             var dte = StandIn.Create<EnvDTE.DTE>(new Dictionary<string, object> { { "Version", version }, { "Solution", solution } });
 
-            Console.WriteLine($"{wizard.GetType().FullName}: RunStarted for version {version}");
+            Console.WriteLine($"{name}: RunStarted for version {version}");
             try
             {
-                wizard.RunStarted(dte, replacements, Microsoft.VisualStudio.TemplateWizard.WizardRunKind.AsMultiProject, new object[0]);
+                runStarted(dte, 0);
             }
-            catch (Microsoft.VisualStudio.TemplateWizard.WizardCancelledException)
+            catch (Exception e) when (e.GetType().Name == "WizardCancelledException")
             {
                 Console.WriteLine("the wizard cancelled the run");
-                return 1;
+                return true;
             }
-            wizard.RunFinished();
+            runFinished();
             Console.WriteLine("RunFinished");
-            return 0;
+            return false;
         }
     }
 }
