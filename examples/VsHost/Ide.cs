@@ -21,7 +21,6 @@ namespace VsHost
         public readonly Dictionary<string, object> Dte, Solution, DteEvents, Shell;
 
         public readonly List<object> Projects = new List<object>();
-        public readonly List<object> SelectedItems = new List<object>();
 
         public Ide(string version)
         {
@@ -48,17 +47,9 @@ namespace VsHost
                     { { "DTEEvents", StandIn.Create<EnvDTE.DTEEvents>(this.DteEvents) } })
                 },
                 { "Solution", StandIn.Create<EnvDTE.Solution>(this.Solution, Embedded003("EnvDTE80.Solution2")) },
-                { "ToolWindows", StandIn.Create<EnvDTE80.ToolWindows>(new Dictionary<string, object>
-                    {
-                        { "SolutionExplorer", StandIn.Create<EnvDTE.UIHierarchy>(new Dictionary<string, object>
-                            { { "SelectedItems", Call(a => this.SelectedItems.ToArray()) } })
-                        },
-                    })
-                },
                 { "AddIns", StandIn.Create<EnvDTE.AddIns>(new Dictionary<string, object>
                     { { "GetEnumerator", Call(a => new ArrayList().GetEnumerator()) } })
                 },
-                { "SourceControl", null },
             };
         }
 

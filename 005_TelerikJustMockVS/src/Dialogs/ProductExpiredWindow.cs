@@ -1,27 +1,13 @@
-using System.Windows;
-using System.Windows.Controls;
-using System.Windows.Media;
-
 namespace Telerik.JustMock.AddIn.Dialogs
 {
     /// <summary>
-    /// The notice that the trial has expired. The host window has no frame, so this draws its own.
+    /// The notice that the trial has expired.
     /// </summary>
-    public class ProductExpiredWindow : UserControl, IHostedControl
+    public class ProductExpiredWindow : FramedHostedControl
     {
         public ProductExpiredWindow()
+            : base("Your JustMock trial has expired.", 16, "The mocking engine stays disabled until the product is licensed.")
         {
-            var closeButton = new Button { Content = "Close", HorizontalAlignment = HorizontalAlignment.Right, Padding = new Thickness(16, 2, 16, 2) };
-            closeButton.Click += (sender, e) => this.Window.Close();
-
-            var panel = new StackPanel { Margin = new Thickness(16) };
-            panel.Children.Add(new TextBlock { Text = "Your JustMock trial has expired.", FontSize = 16, FontWeight = FontWeights.Bold });
-            panel.Children.Add(new TextBlock { Text = "The mocking engine stays disabled until the product is licensed.", Margin = new Thickness(0, 4, 0, 12) });
-            panel.Children.Add(closeButton);
-
-            this.Content = new Border { Background = Brushes.White, BorderBrush = Brushes.Gray, BorderThickness = new Thickness(1), Child = panel };
         }
-
-        public Window Window { get; set; }
     }
 }
