@@ -11,7 +11,6 @@ using async::Telerik.JustMock.VS.Async.VSTemplateWizard;
 using async::Telerik.JustMock.VS.Tracking;
 using Microsoft.Win32;
 using Telerik.JustMock.AddIn.VSIntegration;
-using VisualStudio.StandIn;
 using Xunit;
 using WizardRunKind = async::Microsoft.VisualStudio.TemplateWizard.WizardRunKind;
 
@@ -120,12 +119,7 @@ namespace Tests
         private static List<string> RunWizard(string version, params string[] replacements)
         {
             var added = new List<string>();
-            var solution = StandIn.Create<EnvDTE.Solution>(new Dictionary<string, object>
-            {
-                { "GetProjectTemplate", VsHost.Ide.Call(a => $"{a[1]}/{a[0]}") },
-                { "AddFromTemplate", VsHost.Ide.Call(a => { added.Add((string)a[0]); return null; }) },
-            }, typeof(EnvDTE80.Solution2));
-            var dte = StandIn.Create<EnvDTE.DTE>(new Dictionary<string, object> { { "Version", version }, { "Solution", solution } });
+            var dte = VsHost.Ide.WizardDte(version, typeof(EnvDTE80.Solution2), a => added.Add((string)a[0]));
             var dictionary = new Dictionary<string, string>
             {
                 { "$VS2017Template$", "T2017.vstemplate" }, { "$VS2019Template$", "T2019.vstemplate" }, { "$VSNetCoreTemplate$", "TCore.vstemplate" },

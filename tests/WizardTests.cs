@@ -28,12 +28,7 @@ namespace Tests
 
         private static EnvDTE.DTE MakeDte(string version, List<string> calls)
         {
-            var solution = StandIn.Create<EnvDTE.Solution>(new Dictionary<string, object>
-            {
-                { "GetProjectTemplate", (System.Func<object[], object>)(a => $@"templates\{a[1]}\{a[0]}") },
-                { "AddFromTemplate", (System.Func<object[], object>)(a => { calls.Add(string.Join("|", a)); return null; }) },
-            }, Embedded("EnvDTE80.Solution2"));
-            return StandIn.Create<EnvDTE.DTE>(new Dictionary<string, object> { { "Version", version }, { "Solution", solution } });
+            return VsHost.Ide.WizardDte(version, Embedded("EnvDTE80.Solution2"), a => calls.Add(string.Join("|", a)));
         }
 
         [Fact]
@@ -46,7 +41,7 @@ namespace Tests
             Assert.False(SolutionEventsSynchronizer.Instance.ShouldHandleSoulutionOpenedEvent);
             wizard.RunFinished();
 
-            Assert.Equal(new[] { @"templates\CSharp\JustMockTest2015.vstemplate|C:\src\MyTests|MyTests|False" }, calls);
+            Assert.Equal(new[] { @"CSharp/JustMockTest2015.vstemplate|C:\src\MyTests|MyTests|False" }, calls);
             Assert.True(SolutionEventsSynchronizer.Instance.ShouldHandleSoulutionOpenedEvent);
         }
 

@@ -66,6 +66,20 @@ namespace VsHost
             return call;
         }
 
+        /// <summary>
+        /// The DTE a template wizard gets: its version, and a solution (also of the given Solution2
+        /// type) whose templates are "language/name" and whose AddFromTemplate is handed on.
+        /// </summary>
+        public static EnvDTE.DTE WizardDte(string version, Type solution2, Action<object[]> addFromTemplate)
+        {
+            var solution = StandIn.Create<EnvDTE.Solution>(new Dictionary<string, object>
+            {
+                { "GetProjectTemplate", Call(a => $"{a[1]}/{a[0]}") },
+                { "AddFromTemplate", Call(a => { addFromTemplate(a); return null; }) },
+            }, solution2);
+            return StandIn.Create<EnvDTE.DTE>(new Dictionary<string, object> { { "Version", version }, { "Solution", solution } });
+        }
+
         public static Type Embedded003(string name)
         {
             return typeof(DynamicActivator).Assembly.GetType(name, true);

@@ -5,7 +5,6 @@ extern alias async;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using VisualStudio.StandIn;
 
 namespace VsHost
 {
@@ -110,17 +109,7 @@ namespace VsHost
         /// </summary>
         private static bool RunWizard(string version, Dictionary<string, string> replacements, Type solution2, Action<EnvDTE.DTE, int> runStarted, Action runFinished, string name)
         {
-            var solution = StandIn.Create<EnvDTE.Solution>(new Dictionary<string, object>
-            {
-                { "GetProjectTemplate", (Func<object[], object>)(a => $"{a[1]}/{a[0]}") },
-                { "AddFromTemplate", (Func<object[], object>)(a =>
-                    {
-                        Console.WriteLine($"AddFromTemplate: template {a[0]}, destination {a[1]}, project {a[2]}");
-                        return null;
-                    })
-                },
-            }, solution2);
-            var dte = StandIn.Create<EnvDTE.DTE>(new Dictionary<string, object> { { "Version", version }, { "Solution", solution } });
+            var dte = Ide.WizardDte(version, solution2, a => Console.WriteLine($"AddFromTemplate: template {a[0]}, destination {a[1]}, project {a[2]}"));
 
             Console.WriteLine($"{name}: RunStarted for version {version}");
             try
