@@ -23,6 +23,7 @@ class Foo
 {
     public Foo Child { get; set; }
     public int P { get; set; }
+    public int Count { get; set; }
     public int Bar(int x) { return x; }
     public static void S() { }
     public T Get<T>() { return default(T); }
@@ -35,6 +36,8 @@ class Foo
         var v = this.P;
         this.P = 5;
         this.Child.P = 6;
+        Count = 2;
+        var c = Count;
         Get<U>();
     }
 }
@@ -79,6 +82,16 @@ class Repo<T> { }
         {
             Assert.Contains("Mock.Arrange(() => mockFoo.P);", MemberStatements);
             Assert.Contains("Mock.ArrangeSet(() => mockFoo.P = 5);", MemberStatements);
+        }
+
+        [Fact]
+        public void PropertiesNamedWithoutReceiverAreMarkedOnceEach()
+        {
+            const string Comment = "// This statement requires attention:\r\n// - assumes existence of mock instance 'mockFoo' created with Mock.Create\r\n";
+            Assert.Equal(
+                new[] { Comment + "Mock.ArrangeSet(() => mockFoo.Count = 2);", Comment + "Mock.Arrange(() => mockFoo.Count);" },
+                Fixes.Where(f => f[1] == "Count").Select(f => f[3]));
+            Assert.Equal(MemberStatements.Distinct(), MemberStatements);
         }
 
         [Fact]

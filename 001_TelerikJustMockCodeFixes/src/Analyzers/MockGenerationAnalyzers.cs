@@ -59,6 +59,7 @@ namespace Telerik.JustMock.Analyzers
         {
             context.RegisterSyntaxNodeAction(AnalyzeInvocation, SyntaxKind.InvocationExpression);
             context.RegisterSyntaxNodeAction(AnalyzeMemberAccess, SyntaxKind.SimpleMemberAccessExpression);
+            context.RegisterSyntaxNodeAction(AnalyzeIdentifier, SyntaxKind.IdentifierName);
         }
 
         private static void AnalyzeInvocation(SyntaxNodeAnalysisContext context)
@@ -76,6 +77,17 @@ namespace Telerik.JustMock.Analyzers
             if (!context.Node.Parent.IsKind(SyntaxKind.SimpleMemberAccessExpression) &&
                 context.SemanticModel.GetSymbolInfo(context.Node, context.CancellationToken).Symbol is IPropertySymbol)
                 context.ReportDiagnostic(Diagnostic.Create(Descriptor, ((MemberAccessExpressionSyntax)context.Node).Name.GetLocation()));
+        }
+
+        /// <summary>
+        /// A property named without a receiver, such as "Count = 2". Names inside a member access
+        /// are left to the access, which is marked once for its whole chain.
+        /// </summary>
+        private static void AnalyzeIdentifier(SyntaxNodeAnalysisContext context)
+        {
+            if (!context.Node.Parent.IsKind(SyntaxKind.SimpleMemberAccessExpression) &&
+                context.SemanticModel.GetSymbolInfo(context.Node, context.CancellationToken).Symbol is IPropertySymbol)
+                context.ReportDiagnostic(Diagnostic.Create(Descriptor, context.Node.GetLocation()));
         }
     }
 }
