@@ -58,8 +58,7 @@ namespace Telerik.JustMock.Analyzers
         protected override void RegisterActions(AnalysisContext context)
         {
             context.RegisterSyntaxNodeAction(AnalyzeInvocation, SyntaxKind.InvocationExpression);
-            context.RegisterSyntaxNodeAction(AnalyzeMemberAccess, SyntaxKind.SimpleMemberAccessExpression);
-            context.RegisterSyntaxNodeAction(AnalyzeIdentifier, SyntaxKind.IdentifierName);
+            context.RegisterSyntaxNodeAction(AnalyzeProperty, SyntaxKind.SimpleMemberAccessExpression, SyntaxKind.IdentifierName);
         }
 
         private static void AnalyzeInvocation(SyntaxNodeAnalysisContext context)
@@ -69,25 +68,15 @@ namespace Telerik.JustMock.Analyzers
         }
 
         /// <summary>
-        /// The outermost access of a chain that reads or assigns a property, marked at its name,
-        /// from where the fix provider climbs back to the access.
+        /// A property read or assigned: the outermost access of a chain, marked at its name, from
+        /// where the fix provider climbs back to the access, or a property named without a
+        /// receiver, such as "Count = 2". Names inside a member access are left to the access.
         /// </summary>
-        private static void AnalyzeMemberAccess(SyntaxNodeAnalysisContext context)
+        private static void AnalyzeProperty(SyntaxNodeAnalysisContext context)
         {
             if (!context.Node.Parent.IsKind(SyntaxKind.SimpleMemberAccessExpression) &&
                 context.SemanticModel.GetSymbolInfo(context.Node, context.CancellationToken).Symbol is IPropertySymbol)
-                context.ReportDiagnostic(Diagnostic.Create(Descriptor, ((MemberAccessExpressionSyntax)context.Node).Name.GetLocation()));
-        }
-
-        /// <summary>
-        /// A property named without a receiver, such as "Count = 2". Names inside a member access
-        /// are left to the access, which is marked once for its whole chain.
-        /// </summary>
-        private static void AnalyzeIdentifier(SyntaxNodeAnalysisContext context)
-        {
-            if (!context.Node.Parent.IsKind(SyntaxKind.SimpleMemberAccessExpression) &&
-                context.SemanticModel.GetSymbolInfo(context.Node, context.CancellationToken).Symbol is IPropertySymbol)
-                context.ReportDiagnostic(Diagnostic.Create(Descriptor, context.Node.GetLocation()));
+                context.ReportDiagnostic(Diagnostic.Create(Descriptor, ((context.Node as MemberAccessExpressionSyntax)?.Name ?? context.Node).GetLocation()));
         }
     }
 }
