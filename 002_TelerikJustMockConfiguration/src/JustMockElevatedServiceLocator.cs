@@ -37,7 +37,7 @@ namespace Telerik.JustMock.Configuration {
 
 							instance = ChannelFactory<IJustMockElevatedService>.CreateChannel(binding, new EndpointAddress(serviceUri));
 						} catch (System.ComponentModel.Win32Exception ex) {
-							if (ex.ErrorCode != -2147467259)
+							if (ex.NativeErrorCode != 1223) // ERROR_CANCELLED: the user declined elevation
 								throw;
 						}
 					}
@@ -60,8 +60,9 @@ namespace Telerik.JustMock.Configuration {
 			};
 
 			using (var eventHandle = GetEventForMasterPid(MyPid.Value)) {
-				using (Process.Start(psi)) {
-					eventHandle.WaitOne();
+				using (var process = Process.Start(psi)) {
+					while (!eventHandle.WaitOne(100) && !process.HasExited) {
+					}
 				}
 			}
 		}
