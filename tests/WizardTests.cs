@@ -46,14 +46,14 @@ namespace Tests
         }
 
         [Fact]
-        public void UnsupportedVersionCancelsAndLeavesHandlingOff()
+        public void UnsupportedVersionCancelsAndLeavesHandlingOn()
         {
             var wizard = new EntryPointTemplateWizard();
             try
             {
                 Assert.Throws<WizardCancelledException>(() =>
                     wizard.RunStarted(MakeDte("15.0", new List<string>()), Replacements, WizardRunKind.AsMultiProject, new object[0]));
-                Assert.False(SolutionEventsSynchronizer.Instance.ShouldHandleSoulutionOpenedEvent);
+                Assert.True(SolutionEventsSynchronizer.Instance.ShouldHandleSoulutionOpenedEvent);
             }
             finally
             {

@@ -9,10 +9,6 @@ namespace Telerik.JustMock.VS.VSTemplateWizard
     {
         public void RunStarted(object automationObject, Dictionary<string, string> replacementsDictionary, WizardRunKind runKind, object[] customParams)
         {
-            // This stays off for the whole wizard run. RunFinished turns it back on only after the
-            // nested project has been added.
-            SolutionEventsSynchronizer.Instance.ShouldHandleSoulutionOpenedEvent = false;
-
             dte = (DTE)automationObject;
 
             // Each supported release maps to its own template name. Any other version, including
@@ -31,6 +27,10 @@ namespace Telerik.JustMock.VS.VSTemplateWizard
             language = replacementsDictionary["$Language$"];
             projectName = replacementsDictionary["$safeprojectname$"];
             destination = replacementsDictionary["$destinationdirectory$"];
+
+            // This stays off for the rest of the wizard run, and only once nothing above has
+            // cancelled it. RunFinished turns it back on, whether or not the nested project is added.
+            SolutionEventsSynchronizer.Instance.ShouldHandleSoulutionOpenedEvent = false;
         }
 
         private string projectTemplateName;
@@ -61,15 +61,20 @@ namespace Telerik.JustMock.VS.VSTemplateWizard
 
         public void RunFinished()
         {
-            // This adds the release-specific project after the outer template finishes, using the
-            // template name and language chosen in RunStarted.
-            Solution2 solution2 = (Solution2) dte.Solution;
+            try
+            {
+                // This adds the release-specific project after the outer template finishes, using the
+                // template name and language chosen in RunStarted.
+                Solution2 solution2 = (Solution2) dte.Solution;
 
-            var template = solution2.GetProjectTemplate(projectTemplateName, language.ToString());
+                var template = solution2.GetProjectTemplate(projectTemplateName, language.ToString());
 
-            solution2.AddFromTemplate(template, destination, projectName, false);
-
-            SolutionEventsSynchronizer.Instance.ShouldHandleSoulutionOpenedEvent = true;
+                solution2.AddFromTemplate(template, destination, projectName, false);
+            }
+            finally
+            {
+                SolutionEventsSynchronizer.Instance.ShouldHandleSoulutionOpenedEvent = true;
+            }
         }
     }
 }
