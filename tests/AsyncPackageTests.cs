@@ -109,6 +109,27 @@ namespace Tests
         }
 
         [Fact]
+        public void APortBlockIsGivenAndTheLockFreedAfterItsOwnerDiedHoldingIt()
+        {
+            using (var mutex = new System.Threading.Mutex(false, "Telerik.JustMock.DebugWindowServicesMutex"))
+            {
+                var owner = new System.Threading.Thread(() => mutex.WaitOne());
+                owner.Start();
+                owner.Join();
+
+                Assert.StartsWith("TraceEventsPublishingService:10000;", DebugWindowServicesHelper.GetNextServicesString());
+                // Another process's thread can take it now.
+                Assert.True(System.Threading.Tasks.Task.Run(() =>
+                {
+                    var taken = mutex.WaitOne(0);
+                    if (taken)
+                        mutex.ReleaseMutex();
+                    return taken;
+                }).Result);
+            }
+        }
+
+        [Fact]
         public void AFullPortRangeIsRefused()
         {
             RegistryHelper.DebugWindowServices = string.Join(";", Enumerable.Range(10000, 101).Select(port => "S" + port + ":" + port));

@@ -70,9 +70,16 @@ namespace Telerik.JustMock.VS.Async.Helpers
             var lockTaken = false;
             try
             {
-                // Without a timeout this blocks until the mutex is free; it throws
-                // AbandonedMutexException if the previous owner exited while holding it.
-                lockTaken = debugWindowServicesMutex.WaitOne();
+                // Without a timeout this blocks until the mutex is free. If the previous owner
+                // exited while holding it, WaitOne throws, but this thread owns it all the same.
+                try
+                {
+                    lockTaken = debugWindowServicesMutex.WaitOne();
+                }
+                catch (AbandonedMutexException)
+                {
+                    lockTaken = true;
+                }
 
                 if (lockTaken)
                 {
@@ -85,7 +92,7 @@ namespace Telerik.JustMock.VS.Async.Helpers
                     // Steps from the range start in whole blocks, and a block is taken only if
                     // none of its ports is in use. With 4 services that is 10000-10003, then
                     // 10004-10007.
-                    while (resultPortStart <= PortRangeEnd.Value)
+                    while (resultPortStart + ServiceNames.Defaults.Count() - 1 <= PortRangeEnd.Value)
                     {
                         bool isSetOk = true;
                         for (int j = resultPortStart; j < resultPortStart + ServiceNames.Defaults.Count(); j++)
@@ -104,8 +111,9 @@ namespace Telerik.JustMock.VS.Async.Helpers
                         }
                     }
 
-                    // A start past the end means every block overlapped a port already in use.
-                    if (resultPortStart > PortRangeEnd.Value)
+                    // A block past the end means every block within the range overlapped a port
+                    // already in use.
+                    if (resultPortStart + ServiceNames.Defaults.Count() - 1 > PortRangeEnd.Value)
                     {
                         throw new IndexOutOfRangeException("Port range not available");
                     }

@@ -45,15 +45,22 @@ namespace Telerik.JustMock.VS.Async.VSTemplateWizard
 
         public void RunFinished()
         {
-            // Depends on dte, language, destination and projectName, all set in RunStarted.
-            var solution = (Solution2)dte.Solution;
-            string templatePath = solution.GetProjectTemplate(projectTemplateName, this.language.ToString());
-            // Template parameters are appended after '|', e.g. 'path|$netcoreframework$=net6.0'.
-            templatePath = UpdateTargetFrameworkToken(templatePath);
-            // With false, the project is added to the open solution instead of replacing it.
-            solution.AddFromTemplate(templatePath, destination, projectName, false);
-            // Turns back on the solution-opened handling that RunStarted switched off.
-            SolutionEventsSynchronizer.Instance.ShouldHandleSoulutionOpenedEvent = true;
+            try
+            {
+                // Depends on dte, language, destination and projectName, all set in RunStarted.
+                var solution = (Solution2)dte.Solution;
+                string templatePath = solution.GetProjectTemplate(projectTemplateName, this.language.ToString());
+                // Template parameters are appended after '|', e.g. 'path|$netcoreframework$=net6.0'.
+                templatePath = UpdateTargetFrameworkToken(templatePath);
+                // With false, the project is added to the open solution instead of replacing it.
+                solution.AddFromTemplate(templatePath, destination, projectName, false);
+            }
+            finally
+            {
+                // Turns back on the solution-opened handling that RunStarted switched off, also
+                // when the run is cancelled here.
+                SolutionEventsSynchronizer.Instance.ShouldHandleSoulutionOpenedEvent = true;
+            }
         }
 
         public void RunStarted(
@@ -62,10 +69,6 @@ namespace Telerik.JustMock.VS.Async.VSTemplateWizard
             WizardRunKind runKind,
             object[] customParams)
         {
-            // Stays off until RunFinished; if an exception below cancels the wizard, it is not
-            // turned back on here.
-            SolutionEventsSynchronizer.Instance.ShouldHandleSoulutionOpenedEvent = false;
-
             this.replacementsDictionary = replacementsDictionary;
 
             dte = (DTE)automationObject;
@@ -97,6 +100,9 @@ namespace Telerik.JustMock.VS.Async.VSTemplateWizard
             language = replacementsDictionary["$Language$"];
             projectName = replacementsDictionary["$safeprojectname$"];
             destination = replacementsDictionary["$destinationdirectory$"];
+
+            // Stays off until RunFinished, and only once nothing above has cancelled the wizard.
+            SolutionEventsSynchronizer.Instance.ShouldHandleSoulutionOpenedEvent = false;
         }
 
         private bool IsNetCoreProjectTemplateSelected(IDictionary<string, string> replacementsDictionary)
