@@ -136,5 +136,22 @@ namespace Tests
 
             Assert.Null(JustMockSolutionConfiguration.Load(stream).DontShowAgainInSolution);
         }
+
+        [Fact]
+        public void AnEmptySettingsFileBesideTheSolutionStartsAfreshAndIsWritten()
+        {
+            var solution = Path.Combine(Path.GetTempPath(), "JustMockEmpty.sln");
+            var settings = Path.ChangeExtension(solution, SolutionConfiguration.SettingsFileExtension);
+            File.WriteAllText(settings, "");
+            try
+            {
+                Assert.False(new SolutionConfiguration(solution).DontShowAgainInSolution);
+                Assert.Contains("<DontShowAgainInSolution>false</DontShowAgainInSolution>", File.ReadAllText(settings));
+            }
+            finally
+            {
+                File.Delete(settings);
+            }
+        }
     }
 }

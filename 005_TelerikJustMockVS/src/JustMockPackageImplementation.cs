@@ -282,9 +282,16 @@ namespace Telerik.JustMock.VS
 
             try
             {
-                // If another process died holding the mutex, WaitOne throws; enabled then stays
-                // unchanged and nothing is released.
-                success = this.refCountMutex.WaitOne(500);
+                // If another process died holding the mutex, WaitOne throws, but this thread owns
+                // it all the same.
+                try
+                {
+                    success = this.refCountMutex.WaitOne(500);
+                }
+                catch (AbandonedMutexException)
+                {
+                    success = true;
+                }
                 if (success) // only call reg/unreg once (it's the same in all VS instances)
                     RegistryHelper.SetEnableValue(value);
                 

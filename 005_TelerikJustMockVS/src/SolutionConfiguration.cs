@@ -109,7 +109,7 @@ namespace Telerik.JustMock.VS
         }
       }
 
-      return null;
+      return new Configuration();
     }
   }
 }

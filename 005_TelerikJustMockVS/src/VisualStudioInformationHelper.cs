@@ -51,8 +51,9 @@ namespace Telerik.JustMock.VS
                         IVsPackage package;
                         Guid packageGuid = new Guid(extensionGuid);
 
-                        var extensionName =
-                            (string)extensionPackagesKey.OpenSubKey(extensionGuid).GetValue(string.Empty);
+                        string extensionName;
+                        using (var extensionKey = extensionPackagesKey.OpenSubKey(extensionGuid))
+                            extensionName = (string)extensionKey.GetValue(string.Empty);
                         vsShell.IsPackageLoaded(ref packageGuid, out package);
 
                         if (package != null)

@@ -26,6 +26,8 @@ namespace Telerik.JustMock.VS.Commands
 
         protected override void OnExecute()
         {
+            base.OnExecute();
+
             VSCommandsService.StartJustMockStartPage("-update");
         }
     }

@@ -39,6 +39,8 @@ namespace Telerik.JustMock.VS.Commands
 
         protected override void OnExecute()
         {
+            base.OnExecute();
+
             this.stateAddIn.Enabled = false;
         }
     }

@@ -27,6 +27,8 @@ namespace Telerik.JustMock.VS.Commands
 
         protected override void OnExecute()
         {
+            base.OnExecute();
+
             // Written to the temp folder before the start page is launched, so the file already
             // exists when it starts.
             this.DumpVisualStudioExtensionData();

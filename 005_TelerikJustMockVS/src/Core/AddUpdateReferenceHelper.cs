@@ -50,17 +50,18 @@ namespace Telerik.JustMock.VS.Core
             {
                 string evaluatedReference = null;
 
-                // Items whose include cannot be evaluated stay null and never match.
+                // Items whose include cannot be evaluated or read as an assembly name stay null and
+                // never match.
                 try
                 {
-                    evaluatedReference = item.EvaluatedInclude;
+                    evaluatedReference = new AssemblyName(item.EvaluatedInclude).Name;
                 }
                 catch
                 {
                 }
 
-                // Only an include that equals the bare simple name matches. If none matches,
-                // HintPath is left unset.
+                // An include matches by its simple name, bare or with the full strong name. If none
+                // matches, HintPath is left unset.
                 if (destinationAsemblyName.Name.Equals(evaluatedReference, System.StringComparison.OrdinalIgnoreCase))
                 {
                     referenceItem = item;
